@@ -312,8 +312,8 @@ public static class Host
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
         GameObject points = Make(tag);
-        Make("Slot1", points.transform, new Vector3(0, 0, 0));
-        Make("Slot2", points.transform, new Vector3(4, 0, 0));
+        Make("Slot1", points.transform, new Vector3(-2, 0, 0));
+        Make("Slot2", points.transform, new Vector3(2, 0, 0));
         return points;
     }
 
