@@ -149,7 +149,7 @@ public class GameTests
         Host.Run("");
 
         Assert.True(player.GetComponent<Rigidbody>().isKinematic);
-        Assert.NotNull(Play.Find("HookSpike(Clone)"));
+        Play.Near(Play.Find("HookSpike(Clone)").transform.GetChild(0).position, hook.leftHandFPos.transform.position);
         Assert.Equal(1, hook.leftHandRig.weight);
         Assert.True(hook.releaseInfo.activeSelf);
         Assert.True(Play.Of<Animator>(player).bools["isGrab"]);
@@ -394,5 +394,310 @@ public class GameTests
         Host.Run("N");
         Assert.False(rb.isKinematic);
         Assert.True(rb.useGravity);
+    }
+
+    [Fact]
+    public void ObjectPlacementPreviewsAndPlacesOnFlatGround()
+    {
+        Play.Game();
+        Host.Run("enable ObjectPlacementSystem look 0 45 *2");
+        Play.Near(new Vector3(-2, 0, 1.6f), Play.Find("PreviewValid(Clone)").transform.position);
+
+        Host.Run("Mouse0");
+
+        GameObject placed = Play.Find("PlacedObject(Clone)");
+        Play.Near(new Vector3(-2, 0, 1.6f), placed.transform.position);
+        Assert.Equal(15, placed.transform.rotation.eulerAngles.x, 1);
+        Assert.NotEqual(0u, placed.GetComponent<NetworkIdentity>().netId);
+    }
+
+    [Fact]
+    public void ObjectPlacementRefusesASteepSurface()
+    {
+        Play.Game();
+        Play.Wall(new Vector3(-2, 1.5f, 3), new Vector3(4, 3, 0.5f), 0);
+        Host.Run("enable ObjectPlacementSystem *2");
+        Assert.Null(Play.Find("PreviewValid(Clone)"));
+        Assert.NotNull(Play.Find("PreviewInvalid(Clone)"));
+
+        Host.Run("Mouse0");
+
+        Assert.Null(Play.Find("PlacedObject(Clone)"));
+    }
+
+    [Fact]
+    public void JumpPlatformPlacementPlacesALevelJumpPlatform()
+    {
+        Play.Game();
+        Host.Run("enable PlacamentSystemForJump look 0 45 *2");
+
+        Host.Run("Mouse0");
+
+        GameObject placed = Play.Find("JumpPlatform(Clone)");
+        Play.Near(new Vector3(-2, 0, 1.6f), placed.transform.position);
+        Assert.Equal(0, placed.transform.rotation.eulerAngles.x, 1);
+        Assert.NotNull(placed.GetComponent<JumpPlatform>());
+    }
+
+    [Fact]
+    public void GrappleBoxSpansFromTheWeaponTipToTheWallWhenGrounded()
+    {
+        GameObject player = Play.Game();
+        Play.Wall(new Vector3(-2, 50, 5), new Vector3(4, 100, 0.5f));
+        Host.Run("enable GrappleBoxNetworked *2");
+        Play.Near(new Vector3(-2, 1.6f, 4.75f), Play.Find("PreviewValid(Clone)").transform.position);
+        Vector3 tip = Play.Of<GrappleBoxNetworked>(player).weaponTip.position;
+
+        Host.Run("Mouse0");
+
+        GameObject box = Play.Find("GrappleBox(Clone)");
+        Assert.True(box.CompareTag("ClimbableBox"));
+        Assert.Equal(Vector3.Distance(tip, new Vector3(-2, 1.6f, 4.75f)), box.transform.localScale.z, 2);
+        Play.Near((tip + new Vector3(-2, 1.6f, 4.75f)) / 2, box.transform.position);
+    }
+
+    [Fact]
+    public void GrappleBoxMarksInvalidAndShootsNothingInTheAir()
+    {
+        GameObject player = Play.Game();
+        Play.Wall(new Vector3(-2, 50, 5), new Vector3(4, 100, 0.5f));
+        player.transform.position = new Vector3(-2, 60, 0);
+        Host.Run("enable GrappleBoxNetworked *2");
+        Assert.Null(Play.Find("PreviewValid(Clone)"));
+        Assert.NotNull(Play.Find("PreviewInvalid(Clone)"));
+
+        Host.Run("Mouse0");
+
+        Assert.Null(Play.Find("GrappleBox(Clone)"));
+    }
+
+    [Fact]
+    public void SpearFliesIntoTheAimedWall()
+    {
+        Play.Game();
+        Host.Run("enable MizrakAtici *2");
+        Play.Near(new Vector3(-2, 1.6f, 11.5f), Play.Find("PreviewValid(Clone)").transform.position);
+
+        Host.Run("Mouse0");
+        Transform spear = Play.Find("Spear(Clone)").transform;
+        Assert.True(spear.position.z < 11);
+        Host.Run("*15");
+
+        Play.Near(new Vector3(-2, 1.6f, 11.5f), spear.position);
+        Play.Near(Vector3.forward, spear.forward);
+    }
+
+    [Fact]
+    public void PingMarksWhereTheCameraLooks()
+    {
+        Play.Game();
+        Host.Run("look 0 30 *2");
+
+        Host.Run("Mouse2");
+
+        GameObject ping = Play.Find("PingMarker(Clone)");
+        Play.Near(new Vector3(-2, 0, 1.6f * 1.7321f), ping.transform.position);
+        Play.Near(Vector3.up, ping.transform.forward);
+    }
+
+    [Fact]
+    public void WallMarkerIsGreenOnAWallRedOnACustomWallAndFadedElsewhere()
+    {
+        GameObject player = Play.Game();
+        UnityEngine.UI.Image marker = Play.Of<WallMarkerColor>(player).markerImage;
+        Host.Run("");
+        Assert.Equal(Color.green, marker.color);
+        Assert.Equal(50 * (1 + 11.5f / 20), marker.rectTransform.sizeDelta.x, 2);
+
+        Play.Wall(new Vector3(-2, 1.5f, -5), new Vector3(4, 3, 0.5f), Host.CustomWallLayer);
+        Host.Run("look 180 0");
+        Assert.Equal(Color.red, marker.color);
+        Assert.Equal(50, marker.rectTransform.sizeDelta.x);
+
+        Host.Run("look 270 0");
+        Assert.Equal(new Color(1, 1, 1, 0.2f), marker.color);
+        Assert.Equal(400, marker.rectTransform.sizeDelta.x);
+        Assert.Equal(0, marker.rectTransform.anchoredPosition.x);
+    }
+
+    [Fact]
+    public void GunSwaysAgainstTheMouseAndBobsWhileMoving()
+    {
+        GameObject player = Play.Game();
+        Transform weapon = Play.Of<GunSway>(player).weaponTransform;
+        Vector3 rest = weapon.localPosition;
+
+        Host.Run("Mouse_X=1 *50");
+        Play.Near(rest + new Vector3(-0.02f, 0, 0), weapon.localPosition, 0.001f);
+
+        Host.Run("Vertical=1 *10");
+        Assert.True(weapon.localPosition.y - rest.y > 0.005f);
+    }
+
+    [Fact]
+    public void HookSpikeDropsItsStartPointStartsTheWindAndIsDestroyedOnTheServer()
+    {
+        GameObject player = Play.Game();
+        GameObject spike = UnityEngine.Object.Instantiate(Play.Of<GrapplingHook>(player).spawnPrefab, new Vector3(0, 3, 5), Quaternion.identity);
+        NetworkServer.Spawn(spike);
+        HookSpikeDestroy destroy = spike.GetComponent<HookSpikeDestroy>();
+        GameObject offline = new GameObject("OfflineSpike");
+        HookSpikeOffline spikeOffline = offline.AddComponent<HookSpikeOffline>();
+        spikeOffline.startpoint = new GameObject("StartPoint").transform;
+        spikeOffline.windFloat = spikeOffline.startpoint.gameObject.AddComponent<RopeToolkit.WindFloat>();
+        spikeOffline.windFloat.enabled = false;
+
+        Host.Run("");
+        Play.Near(new Vector3(0, 0.5f, 5), destroy.startpoint.position);
+        Assert.True(destroy.windFloat.enabled);
+        Play.Near(new Vector3(0, -2.5f, 0), spikeOffline.startpoint.position);
+        Assert.True(spikeOffline.windFloat.enabled);
+
+        Host.Run("*240");
+        Assert.True(spike != null);
+        Host.Run("*20");
+        Assert.True(spike == null);
+        Assert.DoesNotContain(destroy.netIdentity, NetworkServer.spawned.Values);
+        Assert.True(offline != null);
+    }
+
+    [Fact]
+    public void LevelPropsSwingPushTurnWhipAndUnfold()
+    {
+        GameObject player = Play.Game();
+        GameObject axe = new GameObject("Axe");
+        axe.AddComponent<NetworkIdentity>();
+        axe.AddComponent<AxePendulum>();
+        NetworkServer.Spawn(axe);
+        GameObject offlineAxe = new GameObject("OfflineAxe");
+        offlineAxe.AddComponent<AxePendulum>();
+        GameObject fanObject = Play.Wall(new Vector3(-2, 1, 0), new Vector3(2, 2, 2), 0);
+        fanObject.GetComponent<BoxCollider>().isTrigger = true;
+        Fan fan = fanObject.AddComponent<Fan>();
+        fan.fanMesh = new GameObject("Blades").transform;
+        SelfRotation spinner = new GameObject("Spinner").AddComponent<SelfRotation>();
+        spinner.Speed = 90;
+        GameObject whip = new GameObject("Whip");
+        whip.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right } };
+        whip.AddComponent<MeshWhipEffect>();
+
+        Host.Run("*50");
+
+        Play.Near(Quaternion.Euler(0, 0, Mathf.Sin(Time.time * 1.5f) * 45) * Vector3.up, axe.transform.up);
+        Play.Near(Vector3.up, offlineAxe.transform.up);
+        Assert.True(player.GetComponent<Rigidbody>().linearVelocity.y > 0.1f);
+        Play.Near(Quaternion.Euler(0, 300, 0) * Vector3.forward, fan.fanMesh.forward);
+        Play.Near(Vector3.right, spinner.transform.forward);
+        Assert.Equal(Mathf.Sin(Time.time + 0.5f) * 5, whip.GetComponent<MeshFilter>().mesh.vertices[1].y, 3);
+    }
+
+    [Fact]
+    public void LadderOpensItsDoorTheLongWayThenExtendsAndDrops()
+    {
+        Play.Game();
+        GameObject ladderObject = new GameObject("Ladder");
+        Ladder ladder = ladderObject.AddComponent<Ladder>();
+        ladder.door = new GameObject("Door").transform;
+        ladder.ladder = new GameObject("Steps").transform;
+        ladder.rb = ladder.ladder.gameObject.AddComponent<Rigidbody>();
+        ladder.rb.isKinematic = true;
+
+        Host.Run("*2");
+        Assert.InRange(ladder.door.localEulerAngles.z, 180, 359);
+        Host.Run("*24");
+        Assert.Equal(120, ladder.door.localEulerAngles.z, 2);
+        Assert.True(ladder.rb.isKinematic);
+        Host.Run("*51");
+        Assert.Equal(15, ladder.ladder.localScale.y);
+        Assert.False(ladder.rb.isKinematic);
+    }
+
+    [Fact]
+    public void RopeShooterStretchesARopeToTheAimedPoint()
+    {
+        GameObject player = Play.Game();
+        Host.Run("enable RopeShooter");
+
+        Host.Run("E");
+
+        Transform rope = Play.Find("ShotRope(Clone)").transform;
+        Vector3 aim = new Vector3(-2, 1.6f, 11.5f) - player.transform.position;
+        Play.Near(player.transform.position + aim / 2, rope.position);
+        Play.Near(aim.normalized, rope.up);
+        Assert.Equal(aim.magnitude / 2, rope.localScale.y, 3);
+    }
+
+    [Fact]
+    public void IvyIsCastAtTheIvyPointOnClick()
+    {
+        Play.Game();
+        Host.Run("enable PlayerController");
+
+        Host.Run("Mouse0");
+
+        Play.Near(new Vector3(-2, 1, 1), Play.Find("Ivy").transform.position);
+    }
+
+    [Fact]
+    public void LobbyHandFollowsTheMainCameraAndDropsItsWeightWithoutIt()
+    {
+        Host.Boot();
+        LobbyFollowPos hand = UnityEngine.Object.FindObjectOfType<LobbyFollowPos>();
+        Host.Run("*2");
+        Play.Near(Camera.main.transform.position, hand.transform.position);
+        Assert.Equal(1, hand.ik.weight);
+
+        UnityEngine.Object.Destroy(Camera.main.gameObject);
+        Host.Run("*2");
+
+        Assert.Equal(0, hand.ik.weight);
+    }
+
+    [Fact]
+    public void MaterialOverriderGivesEachGraphicItsOwnMaterialOnTop()
+    {
+        GameObject player = Play.Game();
+
+        var graphics = player.GetComponentsInChildren<UnityEngine.UI.Graphic>(true);
+
+        Assert.Equal(3, graphics.Select(g => g.material).Distinct().Count());
+        Assert.All(graphics, g => Assert.Equal(4000, g.material.renderQueue));
+        Assert.All(graphics, g => Assert.Equal("UI", g.material.name));
+    }
+
+    [Fact]
+    public void ColliderGizmosDrawTheBoxSphereOrCapsuleInEditMode()
+    {
+        Play.Game();
+        Transform zone = Play.Find("NoRopeZone").transform;
+        GameObject ball = new GameObject("Ball");
+        ball.AddComponent<SphereCollider>().radius = 2;
+        ball.AddComponent<ColliderGizmoDrawer>();
+        GameObject pill = new GameObject("Pill");
+        CapsuleCollider capsule = pill.AddComponent<CapsuleCollider>();
+        capsule.direction = 2;
+        pill.AddComponent<ColliderGizmoDrawer>();
+
+        Engine.DrawGizmos();
+
+        var shapes = Gizmos.drawn;
+        Assert.Equal(new[] { "cube", "sphere", "cube", "sphere", "sphere" }, shapes.Select(s => s.shape));
+        Assert.Equal(new Vector3(6, 4, 6), shapes[0].size);
+        Play.Near(zone.position, shapes[0].matrix.MultiplyPoint3x4(Vector3.zero));
+        Assert.Equal(2, shapes[1].size.x);
+        Assert.Equal(new Vector3(1, 1, 1), shapes[2].size);
+        Assert.Equal(new Vector3(0, 0, 0.5f), shapes[3].center);
+        Assert.Equal(new Vector3(0, 0, -0.5f), shapes[4].center);
+        Play.Near(Vector3.zero, Gizmos.matrix.MultiplyPoint3x4(Vector3.zero));
+    }
+
+    [Fact]
+    public void EscapeQuits()
+    {
+        Host.Boot();
+
+        Host.Run("Escape");
+
+        Assert.True(Application.hasQuit);
     }
 }
