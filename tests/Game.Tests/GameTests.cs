@@ -289,9 +289,9 @@ public class GameTests
         Host.Run("S");
         Assert.True(anim.bools["climbBack"]);
 
-        Host.Run("Space");
+        Host.Run("F");
         Assert.False(player.GetComponent<Rigidbody>().isKinematic);
-        Assert.True(player.GetComponent<Rigidbody>().linearVelocity.y > 4);
+        Assert.Equal(5, player.GetComponent<Rigidbody>().linearVelocity.y, 3);
         Assert.False(anim.bools["climbBack"]);
     }
 
