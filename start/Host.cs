@@ -137,7 +137,7 @@ public static class Host
         return go;
     }
 
-    static void BuildPrefabs()
+    public static void BuildPrefabs()
     {
         lobbyPlayer = Networked("LobbyPlayer");
         GameObject lobbyHand = Make("HandTarget", lobbyPlayer.transform, new Vector3(0.3f, 1.2f, 0.3f));
@@ -317,7 +317,7 @@ public static class Host
         return points;
     }
 
-    static void BuildLobby()
+    public static void BuildLobby()
     {
         GameObject points = Scenery("LobbySpawnPoints", new Vector3(2, 2, -6));
         GameObject networkManager = Make("NetworkManager");
@@ -328,7 +328,7 @@ public static class Host
         networkManager.AddComponent<DebugFunction>();
     }
 
-    static void BuildDesign()
+    public static void BuildDesign()
     {
         Scenery("DesignSpawnPoints", new Vector3(2, 10, -10));
         GameObject zone = Make("NoRopeZone", null, new Vector3(0, 2, 30));

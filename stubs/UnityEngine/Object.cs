@@ -191,7 +191,6 @@ namespace UnityEngine
 
         public Transform parent => parentTransform;
         public Transform root => parentTransform == null ? this : parentTransform.root;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform p)

@@ -226,6 +226,10 @@ public class GameTests
         Host.Run("E");
         Assert.False(Play.Find("NoRopeZone").GetComponent<PlayerState>().canSpawnRope);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChainSphere>());
+        Play.Find("NoRopeZone").transform.position = new Vector3(0, 2, 30);
+        Host.Run("");
+        Host.Run("E");
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<ChainSphere>());
     }
 
     [Fact]
