@@ -200,13 +200,13 @@ public static class Host
         marker.material = grapInfo.material = releaseInfo.material = uiMaterial;
         AudioSource audio = gamePlayer.AddComponent<AudioSource>();
 
-        GameManager manager = gamePlayer.AddComponent<GameManager>();
-        manager.fpc = gamePlayer.AddComponent<FirstPersonController>();
+        GameManager gameManager = gamePlayer.AddComponent<GameManager>();
+        gameManager.fpc = gamePlayer.AddComponent<FirstPersonController>();
         InputManager input = gamePlayer.AddComponent<InputManager>();
-        manager.animationManager = input.animationManager = gamePlayer.AddComponent<AnimationManager>();
-        manager.animationManager.anim = gamePlayer.AddComponent<Animator>();
+        gameManager.animationManager = input.animationManager = gamePlayer.AddComponent<AnimationManager>();
+        gameManager.animationManager.anim = gamePlayer.AddComponent<Animator>();
 
-        GrapplingHook hook = manager.grapplingHook = gamePlayer.AddComponent<GrapplingHook>();
+        GrapplingHook hook = gameManager.grapplingHook = gamePlayer.AddComponent<GrapplingHook>();
         hook.playerCamera = cam;
         hook.grappleLayer = hook.grappleSurfaceLayer = 1 << GrappleLayer;
         hook.rope = rope;
@@ -224,18 +224,18 @@ public static class Host
         hook.audioSource = audio;
         hook.hookSound = new AudioClip { name = "Hook" };
 
-        SmoothLookAt smoothLook = manager.smoothLook = gamePlayer.AddComponent<SmoothLookAt>();
+        SmoothLookAt smoothLook = gameManager.smoothLook = gamePlayer.AddComponent<SmoothLookAt>();
         smoothLook.target = smoothLook.roop = rope;
         smoothLook.cam = camObject.transform;
         smoothLook.rFpos = Make("RightHand", root, new Vector3(0.3f, 1.2f, 0.3f)).AddComponent<FollowPos>();
         smoothLook.defPos = Make("RightHandRest", root, new Vector3(0.3f, 1.2f, 0.3f)).transform;
 
-        manager.vaulting = gamePlayer.AddComponent<Vaulting>();
-        manager.vaulting.vaultLayer = 1 << VaultLayer;
-        BoxClimber climber = manager.climber = gamePlayer.AddComponent<BoxClimber>();
+        gameManager.vaulting = gamePlayer.AddComponent<Vaulting>();
+        gameManager.vaulting.vaultLayer = 1 << VaultLayer;
+        BoxClimber climber = gameManager.climber = gamePlayer.AddComponent<BoxClimber>();
         climber.cameraTransform = camObject.transform;
         climber.playerRb = rb;
-        climber.manager = manager;
+        climber.manager = gameManager;
         gamePlayer.AddComponent<TransformWASD>().cameraTransform = camObject.transform;
         weapon.AddComponent<GunSway>().weaponTransform = weapon.transform;
         gamePlayer.AddComponent<NoClipMode>().cameraTransform = camObject.transform;
@@ -281,7 +281,7 @@ public static class Host
         boxGun.validMarkerPrefab = previewValid;
         boxGun.invalidMarkerPrefab = previewInvalid;
         boxGun.hitMask = 1 << GrappleLayer;
-        boxGun.manager = manager;
+        boxGun.manager = gameManager;
         boxGun.enabled = false;
 
         MizrakAtici spearThrower = gamePlayer.AddComponent<MizrakAtici>();
@@ -305,13 +305,13 @@ public static class Host
         ropeShooter.enabled = false;
     }
 
-    static GameObject Scenery(string tag, Vector3 cameraPosition)
+    static GameObject Scenery(string spawnPointsName, Vector3 cameraPosition)
     {
         Box(Make("Ground", null, new Vector3(0, -0.5f, 0)), new Vector3(200, 1, 200));
         GameObject cam = Make("Main Camera", null, cameraPosition);
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
-        GameObject points = Make(tag);
+        GameObject points = Make(spawnPointsName);
         Make("Slot1", points.transform, new Vector3(-2, 0, 0));
         Make("Slot2", points.transform, new Vector3(2, 0, 0));
         return points;
