@@ -1,7 +1,8 @@
 // The host's part, which the Unity editor and player would do: builds the game's prefabs and its
 // two scenes as the inspector wires them, loads the lobby and starts the host, then plays frames
-// from an input file (see README) and prints the local player after each line.
+// from an input file (see README) and prints the players and the scene's changes after each line.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -15,7 +16,7 @@ using UnityEngine.UI;
 
 public static class Host
 {
-    public const int GrappleLayer = 6, VaultLayer = 7, CustomWallLayer = 8;
+    public const int WaterLayer = 4, GrappleLayer = 6, VaultLayer = 7, CustomWallLayer = 8;
     public static MyNetworkManager manager;
     static GameObject lobbyPlayer, gamePlayer;
     static NetworkConnectionToClient client;
@@ -24,13 +25,18 @@ public static class Host
     public static void Main(string[] args)
     {
         Boot();
+        List<GameObject> roots = Roots();
         foreach (string line in File.ReadLines(args[0]))
         {
             Run(line);
-            NetworkIdentity player = NetworkClient.localPlayer;
-            Animator anim = player?.GetComponent<Animator>();
+            Animator anim = NetworkClient.localPlayer?.GetComponent<Animator>();
             string bools = anim == null ? "" : string.Join(" ", anim.bools.Where(b => b.Value).Select(b => b.Key));
-            Console.WriteLine($"{Time.time:0.00} {(player != null ? player.transform.position : Vector3.zero)} {bools}");
+            var players = UnityEngine.Object.FindObjectsOfType<NetworkIdentity>().Where(p => p.connectionToClient?.identity == p).OrderBy(p => p != NetworkClient.localPlayer);
+            Console.WriteLine($"{Time.time:0.00} {anim?.state ?? "-"} {string.Join(" ", players.Select(p => p.transform.position))} {bools}");
+            List<GameObject> now = Roots();
+            now.Except(roots).ToList().ForEach(o => Console.WriteLine($"+ {o.name} {o.transform.position}"));
+            roots.Except(now).ToList().ForEach(o => Console.WriteLine($"- {o.name}"));
+            roots = now;
             if (Application.hasQuit)
             {
                 break;
@@ -82,6 +88,11 @@ public static class Host
                 look = Quaternion.Euler(Number(tokens[i + 2]), Number(tokens[i + 1]), 0);
                 i += 2;
             }
+            else if (token == "gizmos")
+            {
+                Engine.DrawGizmos();
+                Gizmos.drawn.ForEach(g => Console.WriteLine($"{g.shape} {g.center} {g.size} at {g.matrix.MultiplyPoint3x4(g.center)}"));
+            }
             else if (token == "enable" || token == "disable")
             {
                 Behaviour b = NetworkClient.localPlayer.GetComponentsInChildren<Behaviour>().First(c => c.GetType().Name == tokens[i + 1]);
@@ -111,6 +122,8 @@ public static class Host
             Engine.Frame();
         }
     }
+
+    static List<GameObject> Roots() => UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject).ToList();
 
     static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 
@@ -336,5 +349,31 @@ public static class Host
         zone.AddComponent<PlayerState>();
         zone.AddComponent<ColliderGizmoDrawer>();
         Box(Make("GrappleWall", null, new Vector3(0, 5, 12), GrappleLayer), new Vector3(10, 10, 1));
+
+        // South of the slots: the props a player walks to.
+        Box(Make("VaultLedge", null, new Vector3(-2, 0.5f, -3), VaultLayer), new Vector3(2, 1, 1), true);
+        Box(Make("Water", null, new Vector3(0, 0.5f, -6), WaterLayer), new Vector3(12, 1, 2), true);
+        Box(Make("CustomWall", null, new Vector3(-6, 1.5f, -4), CustomWallLayer), new Vector3(0.5f, 3, 4));
+
+        GameObject fan = Make("Fan", null, new Vector3(6, 1, -4));
+        Box(fan, new Vector3(2, 2, 2), true);
+        fan.AddComponent<Fan>().fanMesh = Make("Blades", fan.transform).transform;
+        Networked("AxePendulum").AddComponent<AxePendulum>().transform.position = new Vector3(6, 4, -8);
+        Make("Spinner", null, new Vector3(-6, 1, -8)).AddComponent<SelfRotation>().Speed = 90;
+        GameObject whip = Make("Whip", null, new Vector3(-4, 1, -10));
+        whip.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.right * 2 } };
+        whip.AddComponent<MeshWhipEffect>();
+
+        Ladder ladder = Make("Ladder", null, new Vector3(4, 0, -10)).AddComponent<Ladder>();
+        ladder.door = Make("Door", ladder.transform, new Vector3(0, 1, 0)).transform;
+        ladder.ladder = Make("Steps", ladder.transform, new Vector3(0, 1, 0)).transform;
+        Box(ladder.ladder.gameObject, new Vector3(0.5f, 0.2f, 0.1f));
+        ladder.rb = ladder.ladder.gameObject.AddComponent<Rigidbody>();
+        ladder.rb.isKinematic = true;
+
+        HookSpikeOffline spike = Make("HookSpikeOffline", null, new Vector3(-4, 3, -6)).AddComponent<HookSpikeOffline>();
+        spike.startpoint = Make("StartPoint", spike.transform).transform;
+        spike.windFloat = spike.startpoint.gameObject.AddComponent<WindFloat>();
+        spike.windFloat.enabled = false;
     }
 }

@@ -1,7 +1,9 @@
 // Stand-in for Unity's physics engine, plain: every collider is a box in its object's frame (a
 // sphere or capsule as its bounding box); rays hit that box, box casts and overlaps use its world
 // bounds. Rigidbodies fall, move by their velocity and are pushed out of solid colliders (no
-// friction, no spin); overlapping triggers send Enter, Stay and Exit. SpringJoint keeps its values.
+// friction, no spin); overlapping triggers send Enter, Stay and Exit. A SpringJoint whose bodies
+// are farther apart than maxDistance (or nearer than minDistance) pulls them along the line between
+// them, opposite ways, with spring times the excess plus damper times the speed apart.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -217,6 +219,22 @@ namespace UnityEngine
 
         internal static void Step()
         {
+            foreach (SpringJoint joint in Engine.Components().OfType<SpringJoint>().Where(j => j.connectedBody != null).ToList())
+            {
+                Rigidbody own = joint.GetComponent<Rigidbody>();
+                if (own == null)
+                {
+                    continue;
+                }
+                Vector3 line = joint.connectedBody.position + joint.connectedAnchor - own.position;
+                float distance = line.magnitude;
+                float excess = distance > joint.maxDistance ? distance - joint.maxDistance : Mathf.Min(distance - joint.minDistance, 0);
+                float apart = Vector3.Dot(joint.connectedBody.linearVelocity - own.linearVelocity, line.normalized);
+                Vector3 pull = line.normalized * (joint.spring * excess + joint.damper * apart);
+                own.AddForce(pull, ForceMode.Force);
+                joint.connectedBody.AddForce(-pull, ForceMode.Force);
+            }
+
             List<Collider> all = Colliders(~0);
             foreach (Rigidbody rb in Engine.Components().OfType<Rigidbody>().Where(b => !b.isKinematic).ToList())
             {

@@ -199,6 +199,7 @@ public class GameTests
         Host.Run("E *100");
         Assert.Equal(2, chain.ropeLength);
         Assert.Equal(2, joint.maxDistance);
+        Assert.InRange(Vector3.Distance(player.transform.position, Play.Other.transform.position), 0, 2);
         Host.Run("");
         Host.Run("");
         Assert.Equal(5, joint.maxDistance);
@@ -303,15 +304,15 @@ public class GameTests
     public void VaultingLiftsAndClimbsOnAVaultTriggerAndWaterPlaysSwim()
     {
         GameObject player = Play.Game();
-        Play.Wall(new Vector3(-2, 0.5f, 0), Vector3.one, Host.VaultLayer).GetComponent<BoxCollider>().isTrigger = true;
+        player.transform.position = Play.Find("VaultLedge").transform.position - new Vector3(0, 0.5f, 0);
 
         Host.Run("");
         Assert.Equal("WallClimb", Play.Of<Animator>(player).state);
         Host.Run("*34");
-        Play.Near(new Vector3(-2, 3, 1), player.transform.position, 0.2f);
+        Play.Near(new Vector3(-2, 3, -2), player.transform.position, 0.2f);
 
         player = Play.Game();
-        Play.Wall(new Vector3(-2, 0.5f, 0), Vector3.one, 4).GetComponent<BoxCollider>().isTrigger = true;
+        player.transform.position = new Vector3(-2, 0, -6);
         Host.Run("");
         Assert.Equal("swim", Play.Of<Animator>(player).state);
         Assert.Equal(0, player.transform.position.y, 1);
@@ -545,17 +546,13 @@ public class GameTests
         GameObject spike = UnityEngine.Object.Instantiate(Play.Of<GrapplingHook>(player).spawnPrefab, new Vector3(0, 3, 5), Quaternion.identity);
         NetworkServer.Spawn(spike);
         HookSpikeDestroy destroy = spike.GetComponent<HookSpikeDestroy>();
-        GameObject offline = new GameObject("OfflineSpike");
-        HookSpikeOffline spikeOffline = offline.AddComponent<HookSpikeOffline>();
-        spikeOffline.startpoint = new GameObject("StartPoint").transform;
-        spikeOffline.windFloat = spikeOffline.startpoint.gameObject.AddComponent<RopeToolkit.WindFloat>();
-        spikeOffline.windFloat.enabled = false;
+        HookSpikeOffline offline = UnityEngine.Object.FindObjectOfType<HookSpikeOffline>();
 
         Host.Run("");
         Play.Near(new Vector3(0, 0.5f, 5), destroy.startpoint.position);
         Assert.True(destroy.windFloat.enabled);
-        Play.Near(new Vector3(0, -2.5f, 0), spikeOffline.startpoint.position);
-        Assert.True(spikeOffline.windFloat.enabled);
+        Play.Near(offline.transform.position - new Vector3(0, 2.5f, 0), offline.startpoint.position);
+        Assert.True(offline.windFloat.enabled);
 
         Host.Run("*240");
         Assert.True(spike != null);
@@ -569,51 +566,30 @@ public class GameTests
     public void LevelPropsSwingPushTurnWhipAndUnfold()
     {
         GameObject player = Play.Game();
-        GameObject axe = new GameObject("Axe");
-        axe.AddComponent<NetworkIdentity>();
-        axe.AddComponent<AxePendulum>();
-        NetworkServer.Spawn(axe);
-        GameObject offlineAxe = new GameObject("OfflineAxe");
-        offlineAxe.AddComponent<AxePendulum>();
-        GameObject fanObject = Play.Wall(new Vector3(-2, 1, 0), new Vector3(2, 2, 2), 0);
-        fanObject.GetComponent<BoxCollider>().isTrigger = true;
-        Fan fan = fanObject.AddComponent<Fan>();
-        fan.fanMesh = new GameObject("Blades").transform;
-        SelfRotation spinner = new GameObject("Spinner").AddComponent<SelfRotation>();
-        spinner.Speed = 90;
-        GameObject whip = new GameObject("Whip");
-        whip.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right } };
-        whip.AddComponent<MeshWhipEffect>();
-
-        Host.Run("*50");
-
-        Play.Near(Quaternion.Euler(0, 0, Mathf.Sin(Time.time * 1.5f) * 45) * Vector3.up, axe.transform.up);
-        Play.Near(Vector3.up, offlineAxe.transform.up);
-        Assert.True(player.GetComponent<Rigidbody>().linearVelocity.y > 0.1f);
-        Play.Near(Quaternion.Euler(0, 300, 0) * Vector3.forward, fan.fanMesh.forward);
-        Play.Near(Vector3.right, spinner.transform.forward);
-        Assert.Equal(Mathf.Sin(Time.time + 0.5f) * 5, whip.GetComponent<MeshFilter>().mesh.vertices[1].y, 3);
-    }
-
-    [Fact]
-    public void LadderOpensItsDoorTheLongWayThenExtendsAndDrops()
-    {
-        Play.Game();
-        GameObject ladderObject = new GameObject("Ladder");
-        Ladder ladder = ladderObject.AddComponent<Ladder>();
-        ladder.door = new GameObject("Door").transform;
-        ladder.ladder = new GameObject("Steps").transform;
-        ladder.rb = ladder.ladder.gameObject.AddComponent<Rigidbody>();
-        ladder.rb.isKinematic = true;
-
-        Host.Run("*2");
-        Assert.InRange(ladder.door.localEulerAngles.z, 180, 359);
-        Host.Run("*24");
+        Ladder ladder = UnityEngine.Object.FindObjectOfType<Ladder>();
+        Assert.InRange(ladder.door.localEulerAngles.z, 90, 119);
+        Host.Run("*16");
         Assert.Equal(120, ladder.door.localEulerAngles.z, 2);
         Assert.True(ladder.rb.isKinematic);
         Host.Run("*51");
         Assert.Equal(15, ladder.ladder.localScale.y);
         Assert.False(ladder.rb.isKinematic);
+
+        GameObject offlineAxe = new GameObject("OfflineAxe");
+        offlineAxe.AddComponent<AxePendulum>();
+        Transform blades = UnityEngine.Object.FindObjectOfType<Fan>().fanMesh;
+        Transform spinner = UnityEngine.Object.FindObjectOfType<SelfRotation>().transform;
+        Vector3 bladesBefore = blades.forward, spinnerBefore = spinner.forward;
+        player.transform.position = blades.position - Vector3.up;
+
+        Host.Run("*50");
+
+        Play.Near(Quaternion.Euler(0, 0, Mathf.Sin(Time.time * 1.5f) * 45) * Vector3.up, Play.Find("AxePendulum").transform.up);
+        Play.Near(Vector3.up, offlineAxe.transform.up);
+        Assert.True(player.GetComponent<Rigidbody>().linearVelocity.y > 0.1f);
+        Play.Near(Quaternion.Euler(0, 300, 0) * bladesBefore, blades.forward);
+        Play.Near(Quaternion.Euler(0, 90, 0) * spinnerBefore, spinner.forward);
+        Assert.Equal(Mathf.Sin(Time.time + 0.5f) * 5, Play.Find("Whip").GetComponent<MeshFilter>().mesh.vertices[1].y, 3);
     }
 
     [Fact]
