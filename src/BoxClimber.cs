@@ -137,6 +137,7 @@ public class BoxClimber : MonoBehaviour
         manager.smoothLook.enabled = true;
         manager.vaulting.enabled = true;
         attachedBox = null;
+        aligningToBox = false;
         playerRb.isKinematic = false;
         if (!manager.fpc.isGrounded && isAttached == true)
         {

@@ -93,4 +93,9 @@ public class GrappleBoxNetworked : NetworkBehaviour
         validMarker.SetActive(false);
         invalidMarker.SetActive(false);   
     }
+    void OnDestroy()
+    {
+        Destroy(validMarker);
+        Destroy(invalidMarker);
+    }
 }

@@ -172,6 +172,8 @@ public class GrapplingHook : NetworkBehaviour
             else if (playerRb.isKinematic)
             {
                 isGrap = false;
+                manager.vaulting.enabled = true;
+                manager.smoothLook.isGrap = false;
                 playerRb.isKinematic = false;
                 manager.animationManager.anim.SetBool("isGrab", false);
                 CmdSetLeftHandRigWeight(0);
@@ -442,7 +444,7 @@ public class GrapplingHook : NetworkBehaviour
                 // Kinematic nesneni için pozisyonu MoveTowards ile çekme
                 hookedObject.position = Vector3.MoveTowards(
                     hookedObject.position,
-                    grapplePoint,
+                    hookPoint.position,
                     objectPullSpeed * Time.deltaTime * currentPullFactor);
             }
             else

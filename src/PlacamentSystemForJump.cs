@@ -88,7 +88,7 @@ public class PlacamentSystemForJump : NetworkBehaviour
 
     }
 
-    [Command(requiresAuthority = false)]
+    [Command]
     private void CmdPlaceObject(Vector3 position,Quaternion rotation)
     {
         var newObject = Instantiate(placedPrefab, position, rotation);

@@ -121,7 +121,7 @@ public class GameTests
     }
 
     [Fact]
-    public void GrapplingHookPullsAHookedRigidbodyByServerForce()
+    public void GrapplingHookPullsAHookedRigidbodyByServerForceAndMovesAKinematicOneToThePlayer()
     {
         GameObject player = Play.Game();
         GameObject crate = Play.Wall(new Vector3(-2, 1.5f, 8), Vector3.one);
@@ -134,10 +134,18 @@ public class GameTests
 
         Assert.True(crateRb.linearVelocity.z < 0);
         Assert.Equal(0, player.transform.position.z, 2);
+
+        Host.Run("*2");
+        crateRb.isKinematic = true;
+        crate.transform.position = new Vector3(-2, 1.5f, 8);
+        player.transform.rotation = Quaternion.identity;
+        Host.Run("Mouse0 *10");
+
+        Assert.True(crate.transform.position.z < 7.5f);
     }
 
     [Fact]
-    public void GrapplingHookGrabsASurfaceWithFAndLetsGoWithSpace()
+    public void GrapplingHookGrabsASurfaceWithFAndLetsGoWithSpaceOrF()
     {
         GameObject player = Play.Game();
         Play.Wall(new Vector3(-2, 1.5f, 1.5f), new Vector3(4, 3, 0.5f));
@@ -158,6 +166,14 @@ public class GameTests
         Assert.False(player.GetComponent<Rigidbody>().isKinematic);
         Assert.Equal(0, hook.leftHandRig.weight);
         Assert.Equal(0, player.GetComponent<Rigidbody>().linearVelocity.y, 1);
+
+        Host.Run("F");
+        Assert.False(Play.Of<Vaulting>(player).enabled);
+        Host.Run("");
+        Host.Run("F");
+        Assert.False(player.GetComponent<Rigidbody>().isKinematic);
+        Assert.True(Play.Of<Vaulting>(player).enabled);
+        Assert.False(Play.Of<SmoothLookAt>(player).isGrap);
     }
 
     [Fact]
