@@ -31,8 +31,6 @@ static class Play
         return wall;
     }
 
-    public static GameObject Find(string name) => GameObject.Find(name);
-
     public static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f)
     {
         Assert.True(Vector3.Distance(expected, actual) < tolerance, $"expected {expected}, got {actual}");
@@ -157,7 +155,7 @@ public class GameTests
         Host.Run("");
 
         Assert.True(player.GetComponent<Rigidbody>().isKinematic);
-        Play.Near(Play.Find("HookSpike(Clone)").transform.GetChild(0).position, hook.leftHandFPos.transform.position);
+        Play.Near(GameObject.Find("HookSpike(Clone)").transform.GetChild(0).position, hook.leftHandFPos.transform.position);
         Assert.Equal(1, hook.leftHandRig.weight);
         Assert.True(hook.releaseInfo.activeSelf);
         Assert.True(Play.Of<Animator>(player).bools["isGrab"]);
@@ -238,12 +236,12 @@ public class GameTests
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChainSphere>());
 
         Play.Game();
-        Play.Find("NoRopeZone").transform.position = new Vector3(-2, 1, 0);
+        GameObject.Find("NoRopeZone").transform.position = new Vector3(-2, 1, 0);
         Host.Run("look 90 0 *60");
         Host.Run("E");
-        Assert.False(Play.Find("NoRopeZone").GetComponent<PlayerState>().canSpawnRope);
+        Assert.False(GameObject.Find("NoRopeZone").GetComponent<PlayerState>().canSpawnRope);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChainSphere>());
-        Play.Find("NoRopeZone").transform.position = new Vector3(0, 2, 30);
+        GameObject.Find("NoRopeZone").transform.position = new Vector3(0, 2, 30);
         Host.Run("");
         Host.Run("E");
         Assert.Single(UnityEngine.Object.FindObjectsOfType<ChainSphere>());
@@ -320,7 +318,7 @@ public class GameTests
     public void VaultingLiftsAndClimbsOnAVaultTriggerAndWaterPlaysSwim()
     {
         GameObject player = Play.Game();
-        player.transform.position = Play.Find("VaultLedge").transform.position - new Vector3(0, 0.5f, 0);
+        player.transform.position = GameObject.Find("VaultLedge").transform.position - new Vector3(0, 0.5f, 0);
 
         Host.Run("");
         Assert.Equal("WallClimb", Play.Of<Animator>(player).state);
@@ -422,11 +420,11 @@ public class GameTests
     {
         Play.Game();
         Host.Run("enable ObjectPlacementSystem look 0 45 *2");
-        Play.Near(new Vector3(-2, 0, 1.6f), Play.Find("PreviewValid(Clone)").transform.position);
+        Play.Near(new Vector3(-2, 0, 1.6f), GameObject.Find("PreviewValid(Clone)").transform.position);
 
         Host.Run("Mouse0");
 
-        GameObject placed = Play.Find("PlacedObject(Clone)");
+        GameObject placed = GameObject.Find("PlacedObject(Clone)");
         Play.Near(new Vector3(-2, 0, 1.6f), placed.transform.position);
         Assert.Equal(15, placed.transform.rotation.eulerAngles.x, 1);
         Assert.NotEqual(0u, placed.GetComponent<NetworkIdentity>().netId);
@@ -438,12 +436,12 @@ public class GameTests
         Play.Game();
         Play.Wall(new Vector3(-2, 1.5f, 3), new Vector3(4, 3, 0.5f), 0);
         Host.Run("enable ObjectPlacementSystem *2");
-        Assert.Null(Play.Find("PreviewValid(Clone)"));
-        Assert.NotNull(Play.Find("PreviewInvalid(Clone)"));
+        Assert.Null(GameObject.Find("PreviewValid(Clone)"));
+        Assert.NotNull(GameObject.Find("PreviewInvalid(Clone)"));
 
         Host.Run("Mouse0");
 
-        Assert.Null(Play.Find("PlacedObject(Clone)"));
+        Assert.Null(GameObject.Find("PlacedObject(Clone)"));
     }
 
     [Fact]
@@ -454,7 +452,7 @@ public class GameTests
 
         Host.Run("Mouse0");
 
-        GameObject placed = Play.Find("JumpPlatform(Clone)");
+        GameObject placed = GameObject.Find("JumpPlatform(Clone)");
         Play.Near(new Vector3(-2, 0, 1.6f), placed.transform.position);
         Assert.Equal(0, placed.transform.rotation.eulerAngles.x, 1);
         Assert.NotNull(placed.GetComponent<JumpPlatform>());
@@ -466,12 +464,12 @@ public class GameTests
         GameObject player = Play.Game();
         Play.Wall(new Vector3(-2, 50, 5), new Vector3(4, 100, 0.5f));
         Host.Run("enable GrappleBoxNetworked *2");
-        Play.Near(new Vector3(-2, 1.6f, 4.75f), Play.Find("PreviewValid(Clone)").transform.position);
+        Play.Near(new Vector3(-2, 1.6f, 4.75f), GameObject.Find("PreviewValid(Clone)").transform.position);
         Vector3 tip = Play.Of<GrappleBoxNetworked>(player).weaponTip.position;
 
         Host.Run("Mouse0");
 
-        GameObject box = Play.Find("GrappleBox(Clone)");
+        GameObject box = GameObject.Find("GrappleBox(Clone)");
         Assert.True(box.CompareTag("ClimbableBox"));
         Assert.Equal(Vector3.Distance(tip, new Vector3(-2, 1.6f, 4.75f)), box.transform.localScale.z, 2);
         Play.Near((tip + new Vector3(-2, 1.6f, 4.75f)) / 2, box.transform.position);
@@ -484,12 +482,12 @@ public class GameTests
         Play.Wall(new Vector3(-2, 50, 5), new Vector3(4, 100, 0.5f));
         player.transform.position = new Vector3(-2, 60, 0);
         Host.Run("enable GrappleBoxNetworked *2");
-        Assert.Null(Play.Find("PreviewValid(Clone)"));
-        Assert.NotNull(Play.Find("PreviewInvalid(Clone)"));
+        Assert.Null(GameObject.Find("PreviewValid(Clone)"));
+        Assert.NotNull(GameObject.Find("PreviewInvalid(Clone)"));
 
         Host.Run("Mouse0");
 
-        Assert.Null(Play.Find("GrappleBox(Clone)"));
+        Assert.Null(GameObject.Find("GrappleBox(Clone)"));
     }
 
     [Fact]
@@ -497,10 +495,10 @@ public class GameTests
     {
         Play.Game();
         Host.Run("enable MizrakAtici *2");
-        Play.Near(new Vector3(-2, 1.6f, 11.5f), Play.Find("PreviewValid(Clone)").transform.position);
+        Play.Near(new Vector3(-2, 1.6f, 11.5f), GameObject.Find("PreviewValid(Clone)").transform.position);
 
         Host.Run("Mouse0");
-        Transform spear = Play.Find("Spear(Clone)").transform;
+        Transform spear = GameObject.Find("Spear(Clone)").transform;
         Assert.True(spear.position.z < 11);
         Host.Run("*15");
 
@@ -516,7 +514,7 @@ public class GameTests
 
         Host.Run("Mouse2");
 
-        GameObject ping = Play.Find("PingMarker(Clone)");
+        GameObject ping = GameObject.Find("PingMarker(Clone)");
         Play.Near(new Vector3(-2, 0, 1.6f * 1.7321f), ping.transform.position);
         Play.Near(Vector3.up, ping.transform.forward);
     }
@@ -600,12 +598,12 @@ public class GameTests
 
         Host.Run("*50");
 
-        Play.Near(Quaternion.Euler(0, 0, Mathf.Sin(Time.time * 1.5f) * 45) * Vector3.up, Play.Find("AxePendulum").transform.up);
+        Play.Near(Quaternion.Euler(0, 0, Mathf.Sin(Time.time * 1.5f) * 45) * Vector3.up, GameObject.Find("AxePendulum").transform.up);
         Play.Near(Vector3.up, offlineAxe.transform.up);
         Assert.True(player.GetComponent<Rigidbody>().linearVelocity.y > 0.1f);
         Play.Near(Quaternion.Euler(0, 300, 0) * bladesBefore, blades.forward);
         Play.Near(Quaternion.Euler(0, 90, 0) * spinnerBefore, spinner.forward);
-        Assert.Equal(Mathf.Sin(Time.time + 0.5f) * 5, Play.Find("Whip").GetComponent<MeshFilter>().mesh.vertices[1].y, 3);
+        Assert.Equal(Mathf.Sin(Time.time + 0.5f) * 5, GameObject.Find("Whip").GetComponent<MeshFilter>().mesh.vertices[1].y, 3);
     }
 
     [Fact]
@@ -616,7 +614,7 @@ public class GameTests
 
         Host.Run("E");
 
-        Transform rope = Play.Find("ShotRope(Clone)").transform;
+        Transform rope = GameObject.Find("ShotRope(Clone)").transform;
         Vector3 aim = new Vector3(-2, 1.6f, 11.5f) - player.transform.position;
         Play.Near(player.transform.position + aim / 2, rope.position);
         Play.Near(aim.normalized, rope.up);
@@ -631,7 +629,7 @@ public class GameTests
 
         Host.Run("Mouse0");
 
-        Play.Near(new Vector3(-2, 1, 1), Play.Find("Ivy").transform.position);
+        Play.Near(new Vector3(-2, 1, 1), GameObject.Find("Ivy").transform.position);
     }
 
     [Fact]
@@ -665,7 +663,7 @@ public class GameTests
     public void ColliderGizmosDrawTheBoxSphereOrCapsuleInEditMode()
     {
         Play.Game();
-        Transform zone = Play.Find("NoRopeZone").transform;
+        Transform zone = GameObject.Find("NoRopeZone").transform;
         GameObject ball = new GameObject("Ball");
         ball.AddComponent<SphereCollider>().radius = 2;
         ball.AddComponent<ColliderGizmoDrawer>();
