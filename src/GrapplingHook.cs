@@ -103,7 +103,8 @@ public class GrapplingHook : NetworkBehaviour
 
     void Start()
     {
-        manager = GetComponent<GameManager>();
+        if (manager == null)
+            manager = GetComponent<GameManager>();
         Cursor.lockState = CursorLockMode.Locked;
         Cursor.visible = false;
         playerRb = GetComponent<Rigidbody>();

@@ -8,7 +8,8 @@ public class InputManager : NetworkBehaviour
 
     private void Awake()
     {
-        manager = transform.root.GetComponent<GameManager>();
+        if (manager == null)
+            manager = transform.root.GetComponent<GameManager>();
     }
 
     void Update()

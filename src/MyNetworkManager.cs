@@ -29,17 +29,18 @@ public class MyNetworkManager : NetworkManager
 
         // Players joining before any scene change use the lobby prefab and slots.
         playerPrefab = lobbyPlayerPrefab;
-        InitializeSpawnSlots(lobbySpawnTransforms);
+        InitializeSpawnSlots(lobbySpawnTransforms, 0);
     }
 
-    void InitializeSpawnSlots(List<Transform> spawnPoints)
+    void InitializeSpawnSlots(List<Transform> spawnPoints, int first = 1)
     {
         // Rebuilding clears every occupiedBy, so after a scene change all slots start free.
         spawnSlots.Clear();
         var loadedCount = 0;
-        // Starts at 1 because GetComponentsInChildren returns the parent itself first; null
-        // entries are skipped and not counted.
-        for (var i = 1; i < spawnPoints.Count; i++)
+        // Starts at 1 by default because GetComponentsInChildren returns the parent itself first; the
+        // inspector's list holds only spawn points, so Awake starts at 0. Null entries are skipped and
+        // not counted.
+        for (var i = first; i < spawnPoints.Count; i++)
         {
             var point = spawnPoints[i];
             if (point != null)

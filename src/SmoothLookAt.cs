@@ -17,7 +17,8 @@ public class SmoothLookAt : MonoBehaviour
 
     void Start()
     {
-        manager = transform.gameObject.GetComponent<GameManager>();
+        if (manager == null)
+            manager = transform.gameObject.GetComponent<GameManager>();
     }
 
     void Update()

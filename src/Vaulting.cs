@@ -20,7 +20,8 @@ public class Vaulting : MonoBehaviour
     void Start()
     {
         rb = GetComponent<Rigidbody>();
-        manager = GetComponent<GameManager>();
+        if (manager == null)
+            manager = GetComponent<GameManager>();
     }
 
     private bool isActive = true;

@@ -337,7 +337,7 @@ public static class Host
         MyNetworkManager m = networkManager.AddComponent<MyNetworkManager>();
         m.lobbyPlayerPrefab = lobbyPlayer;
         m.gamePlayerPrefab = gamePlayer;
-        m.lobbySpawnTransforms = points.GetComponentsInChildren<Transform>().ToList();
+        m.lobbySpawnTransforms = new List<Transform> { points.transform.GetChild(0), points.transform.GetChild(1) };
         networkManager.AddComponent<DebugFunction>();
     }
 

@@ -330,6 +330,13 @@ public class GameTests
         Host.Run("");
         Assert.Equal("swim", Play.Of<Animator>(player).state);
         Assert.Equal(0, player.transform.position.y, 1);
+
+        // A manager set in the inspector on another object is kept.
+        GameObject swimmer = Play.Wall(new Vector3(2, 0.5f, -6), Vector3.one, 0);
+        swimmer.AddComponent<Rigidbody>();
+        swimmer.AddComponent<Vaulting>().manager = Play.Other.GetComponent<GameManager>();
+        Host.Run("");
+        Assert.Equal("swim", Play.Of<Animator>(Play.Other).state);
     }
 
     [Fact]
