@@ -128,9 +128,6 @@ public class GrapplingHook : NetworkBehaviour
     public float pullTimer;
     void Update()
     {
-        float distance = Vector3.Distance(hookPoint.position, grapplePoint);
-
-
         if (!IsLookingAtGrappleSurface())
         {
             canGrapple = false;
@@ -305,7 +302,7 @@ public class GrapplingHook : NetworkBehaviour
             NetworkServer.Spawn(spawnedObject);
 
             leftHandRig.weight = 1;
-            leftHandFPos.pos = spawnedObject.transform.GetChild(0).transform;
+            leftHandFPos.pos = spawnedObject.transform.GetChild(0);
             // Oluşturulan objenin pozisyonunu sol el için ayarla
             RpcSetHandPosition(spawnedObject);
         }
@@ -319,7 +316,7 @@ public class GrapplingHook : NetworkBehaviour
         if (spawnedObject != null)
         {
             CmdSetLeftHandRigWeight(1);
-            leftHandFPos.pos = spawnedObject.transform.GetChild(0).transform;
+            leftHandFPos.pos = spawnedObject.transform.GetChild(0);
         }
     }
     void FixedUpdate()
@@ -573,8 +570,8 @@ public class GrapplingHook : NetworkBehaviour
         // Clientlerde rope'ları da aynı şekilde ayarla
         if (clientRope == null || hookPoint == null) return;
 
-        Vector3 midPOint = (clientPoint.position + grapplePoint) / 2f;
-        clientRope.position = midPOint;
+        Vector3 clientMidPoint = (clientPoint.position + grapplePoint) / 2f;
+        clientRope.position = clientMidPoint;
         clientRope.LookAt(grapplePoint);
 
         float distanceToGrapplePoint = Vector3.Distance(clientPoint.position, grapplePoint);
