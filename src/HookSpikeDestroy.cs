@@ -10,9 +10,8 @@ public class HookSpikeDestroy : NetworkBehaviour
     public WindFloat windFloat;
     void Start()
     {
-        Vector3 currentPos=startpoint.transform.position +new Vector3(0,-2.5f,0);
-        startpoint.transform.position = currentPos; 
-        startpoint.transform.position = currentPos; 
+        Vector3 currentPos=startpoint.position +new Vector3(0,-2.5f,0);
+        startpoint.position = currentPos; 
         windFloat.enabled = true;
       
         if (isServer)

@@ -9,7 +9,7 @@ public class Ladder : MonoBehaviour
     void Start()
     {
 
-        Vector3 currentRotation = door.transform.localEulerAngles;
+        Vector3 currentRotation = door.localEulerAngles;
 
 
             door.DOLocalRotate(new Vector3(

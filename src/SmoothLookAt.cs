@@ -18,7 +18,7 @@ public class SmoothLookAt : MonoBehaviour
     void Start()
     {
         if (manager == null)
-            manager = transform.gameObject.GetComponent<GameManager>();
+            manager = GetComponent<GameManager>();
     }
 
     void Update()
