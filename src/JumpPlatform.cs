@@ -18,7 +18,7 @@ public class JumpPlatform : NetworkBehaviour
         if (!isServer || isOnCooldown) 
             return;
 
-        if ((other.CompareTag("Player") || other.CompareTag("LocalPlayer")))
+        if (other.CompareTag("Player") || other.CompareTag("LocalPlayer"))
         {
             ApplyForceToConnectedPlayers(other.gameObject);
             StartCoroutine(PlatformCooldown());

@@ -97,7 +97,7 @@ public class MyNetworkManager : NetworkManager
             if (slot.occupiedBy == conn)
             {
                 slot.occupiedBy = null;
-                Debug.Log($"Slot boşaltıldı: " + slot.point.name);
+                Debug.Log("Slot boşaltıldı: " + slot.point.name);
                 break;
             }
         }

@@ -61,27 +61,27 @@ public class TransformWASD : MonoBehaviour
        
 
         var grap = manager.grapplingHook.isGrap;
-        var grapin = manager.grapplingHook.isGrappling;
-        var fpcCountg = manager.fpc.isGrounded;
-        if (grap == false && grapin == false && fpcCountg == false)
+        var grappling = manager.grapplingHook.isGrappling;
+        var fpcGrounded = manager.fpc.isGrounded;
+        if (grap == false && grappling == false && fpcGrounded == false)
         {
             isGrounded = false;
         }
-        else if (grap == false && grapin == false && fpcCountg == true)
+        else if (grap == false && grappling == false && fpcGrounded == true)
         {
             isGrounded = true;
         }
-        else if (grap == false && grapin == true)
+        else if (grap == false && grappling == true)
         {
             isGrounded = true;
         }
-        else if (grap == true && grapin == false)
+        else if (grap == true && grappling == false)
         {
             isGrounded = true;
         }
         else if(grap == true)
         {
-            if (grapin == true)
+            if (grappling == true)
             {
                 isGrounded = true;
             }
