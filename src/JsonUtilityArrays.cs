@@ -16,13 +16,11 @@ public static class JsonUtilityArrays
 
     public static string ToJson<T>(T[] array)
     {
-        var w = new Wrapper<T> { Items = array };
-        return JsonUtility.ToJson(w);
+        return JsonUtility.ToJson(new Wrapper<T> { Items = array });
     }
 
     public static string ToJson<T>(T[] array, bool prettyPrint)
     {
-        var w = new Wrapper<T> { Items = array };
-        return JsonUtility.ToJson(w, prettyPrint);
+        return JsonUtility.ToJson(new Wrapper<T> { Items = array }, prettyPrint);
     }
 }
